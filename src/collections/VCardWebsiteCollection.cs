@@ -1,0 +1,13 @@
+using System.Collections.Generic;
+using com.mivenia.vCards.objects;
+
+namespace com.mivenia.vCards.collections
+{
+    /// <summary>
+    /// Die Webseiten einer vCard.
+    /// </summary>
+    /// <since>2.0.290</since>
+    public class VCardWebsiteCollection : List<VCardWebsite>
+    {
+    }
+}
