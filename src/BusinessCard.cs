@@ -57,7 +57,7 @@ namespace com.mivenia.vCards
             VCardReader vRead = new VCardStandardReader();
             vCard = new VCard();
             // Exactly one BEGIN:VCARD line reads the whole file as it is. Zero or several such
-            // lines take the other branch, which reads text cut off at the first BEGIN:VCARD line.
+            // lines take the other branch, which reads text cut off after the first END:VCARD line.
             if (CountVCards(fileName) == 1)
             {
                 StreamReader rd = new StreamReader(fileName, encoding);
@@ -65,8 +65,8 @@ namespace com.mivenia.vCards
             }
             else
             {
-                // GetLastCard keeps every line up to and including the first BEGIN:VCARD line, so
-                // with several cards only that leading text reaches the reader.
+                // GetLastCard keeps every line up to and including the first END:VCARD line, so
+                // with several cards only the first card reaches the reader.
                 vRead.ReadInto(vCard, GetLastCard(fileName, encoding));
             }
 
@@ -96,8 +96,8 @@ namespace com.mivenia.vCards
             Encoding fileEncoding = userEncoding ?? GetEncoding(fileName);
             List<BusinessCard> vCardList = new List<BusinessCard>();
 
-            // A count of 0 or 1 falls through to the single-file constructor, which probes the
-            // encoding again by itself.
+            // A count of 0 or 1 falls through to the single-file constructor, with the same
+            // encoding.
             if (CountVCards(fileName) > 1)
             {
                 foreach (String vcard in GetVCards(fileName, fileEncoding))
@@ -107,7 +107,7 @@ namespace com.mivenia.vCards
             }
             else
             {
-                vCardList.Add(new BusinessCard(fileName));
+                vCardList.Add(new BusinessCard(fileName, fileEncoding));
             }
 
             return vCardList;
@@ -231,10 +231,10 @@ namespace com.mivenia.vCards
                         {
                             break;
                         }
-                        // The BEGIN:VCARD line itself is appended before the check, so it ends the
+                        // The END:VCARD line itself is appended before the check, so it ends the
                         // returned text, followed by extra blank lines.
                         c.AppendLine(s);
-                        if (s.StartsWith("BEGIN:VCARD", StringComparison.OrdinalIgnoreCase))
+                        if (s.StartsWith(DEFAULT_END_VCARD, StringComparison.OrdinalIgnoreCase))
                         {
                             c.AppendLine(Environment.NewLine);
                             break;
@@ -281,8 +281,8 @@ namespace com.mivenia.vCards
         /// <since>2.0.290</since>
         private static IEnumerable<String> GetVCards(String fileName, Encoding pEncoding)
         {
-            // Each chunk runs up to and including a BEGIN:VCARD line. Lines after the last
-            // BEGIN:VCARD line are never added to the list.
+            // Each chunk runs up to and including an END:VCARD line. Lines after the last
+            // END:VCARD line are never added to the list.
             List<String> vcards = new List<String>();
             StringBuilder c = new StringBuilder();
             using (FileStream stream = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
@@ -297,7 +297,7 @@ namespace com.mivenia.vCards
                             break;
                         }
                         c.AppendLine(s);
-                        if (s.StartsWith("BEGIN:VCARD", StringComparison.OrdinalIgnoreCase))
+                        if (s.StartsWith(DEFAULT_END_VCARD, StringComparison.OrdinalIgnoreCase))
                         {
                             c.AppendLine(Environment.NewLine);
                             // The chunk is stored before the builder is replaced, so no line

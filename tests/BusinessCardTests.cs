@@ -50,6 +50,26 @@ namespace com.mivenia.vCards.Tests
         }
 
         [Fact]
+        public void ReadsEveryCardOfAFileInOrderAndTheFirstAlone()
+        {
+            String fileName = WriteFile(Lines("BEGIN:VCARD", "VERSION:3.0", "N:Alpha;Anna;;;", "END:VCARD",
+                "BEGIN:VCARD", "VERSION:3.0", "N:Beta;Bert;;;", "END:VCARD",
+                "BEGIN:VCARD", "VERSION:3.0", "N:Gamma;Gina;;;", "END:VCARD"), new UTF8Encoding(false));
+
+            Assert.Equal(new[] { "Alpha", "Beta", "Gamma" }, BusinessCard.ReadCards(fileName).Select(c => c.Nachname));
+            Assert.Equal("Alpha", new BusinessCard(fileName).Nachname);
+        }
+
+        [Fact]
+        public void ReadCardsHandsTheEncodingOnForOneCard()
+        {
+            Encoding latin1 = Encoding.GetEncoding("iso-8859-1");
+            String fileName = WriteFile(Lines("BEGIN:VCARD", "VERSION:3.0", "N:Müller;Jörg;;;", "END:VCARD"), latin1);
+
+            Assert.Equal("Müller", BusinessCard.ReadCards(fileName, latin1).Single().Nachname);
+        }
+
+        [Fact]
         public void CreateReadsListsInOrderWithEscapes()
         {
             BusinessCard card = BusinessCard.Create(Lines("BEGIN:VCARD", "VERSION:3.0", "N:Berg;Anna;;;", "X-GENDER:Female",
