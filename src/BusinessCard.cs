@@ -60,8 +60,10 @@ namespace com.mivenia.vCards
             // lines take the other branch, which reads text cut off after the first END:VCARD line.
             if (CountVCards(fileName) == 1)
             {
-                StreamReader rd = new StreamReader(fileName, encoding);
-                vRead.ReadInto(vCard, rd);
+                using (StreamReader rd = new StreamReader(fileName, encoding))
+                {
+                    vRead.ReadInto(vCard, rd);
+                }
             }
             else
             {
@@ -116,9 +118,9 @@ namespace com.mivenia.vCards
         /// <since>2.0.290</since>
         private static Encoding GetEncoding(String fileName)
         {
-            // HasBOM does not look at bytes. It reports true as soon as any line read with
-            // Encoding.Default starts with "VERSION:", and UTF-8 is then used without checking any
-            // byte order mark.
+            // HasBOM reports true for a file with a "VERSION:" line whose bytes are all UTF-8 (a
+            // byte order mark decides by itself), and UTF-8 is then used. Other bytes, such as an
+            // ANSI umlaut, leave the file to the marks below and to Encoding.Default.
             if (HasBOM(fileName))
             {
                 return Encoding.UTF8;
@@ -166,23 +168,32 @@ namespace com.mivenia.vCards
             // for writing.
             using (FileStream stream = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             {
-                using (StreamReader r = new StreamReader(stream, Encoding.Default))
+                using (StreamReader r = new StreamReader(stream, new UTF8Encoding(false, true)))
                 {
-                    while (true)
+                    try
                     {
-                        String s = r.ReadLine();
-                        if (s != null)
+                        while (true)
                         {
-                            // The match is case-sensitive and must be at the very start of the
-                            // line, so " VERSION:" or "version:" is not counted.
-                            if (s.StartsWith("VERSION:"))
+                            String s = r.ReadLine();
+                            if (s != null)
                             {
-                                return true;
+                                // The match is case-sensitive and must be at the very start of the
+                                // line, so " VERSION:" or "version:" is not counted. The rest of the
+                                // file is still read, so that a byte that is no UTF-8 throws below.
+                                if (s.StartsWith("VERSION:"))
+                                {
+                                    r.ReadToEnd();
+                                    return true;
+                                }
+                                continue;
                             }
-                            continue;
-                        }
-                        break;
+                            break;
 
+                        }
+                    }
+                    catch (DecoderFallbackException)
+                    {
+                        return false;
                     }
                 }
             }
@@ -256,15 +267,15 @@ namespace com.mivenia.vCards
             {
                 return null;
             }
-            if (!result.StartsWith(" "))
+            if (!result.StartsWith(" ") && !result.StartsWith("\t"))
             {
-                // Lines not led by a space are trimmed at both ends and never gather following
-                // lines.
-                return result.Trim();
+                // Lines not led by a space or a tab lose leading white space only, as a trailing
+                // space may belong to a value folded after it, and never gather following lines.
+                return result.TrimStart();
             }
-            // Only a line that itself starts with a space takes in the following lines that begin
-            // with a space or tab, dropping their first character. For example, " a", " b", "\tc"
-            // gives " abc". The result is not trimmed.
+            // Only a line that itself starts with a space or a tab takes in the following lines
+            // that begin with a space or tab, dropping their first character. For example, " a",
+            // " b", "\tc" gives " abc". The result is not trimmed.
             String builder = result;
             while (r.Peek() == ' ' || r.Peek() == '\t')
             {

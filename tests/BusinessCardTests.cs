@@ -31,6 +31,7 @@ namespace com.mivenia.vCards.Tests
                 new UTF8Encoding(false));
 
             BusinessCard card = new BusinessCard(fileName);
+            File.Open(fileName, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
 
             Assert.Equal("Dr. Jürgen Müller  (1970)", card.Display);
             Assert.Equal("Jü", card.Spitzname);
@@ -52,12 +53,13 @@ namespace com.mivenia.vCards.Tests
         [Fact]
         public void ReadsEveryCardOfAFileInOrderAndTheFirstAlone()
         {
-            String fileName = WriteFile(Lines("BEGIN:VCARD", "VERSION:3.0", "N:Alpha;Anna;;;", "END:VCARD",
-                "BEGIN:VCARD", "VERSION:3.0", "N:Beta;Bert;;;", "END:VCARD",
+            String fileName = WriteFile(Lines("BEGIN:VCARD", "VERSION:3.0", "N:Alpha;Anna;;;", "NOTE:Hallo ", "\tWelt",
+                "END:VCARD", "BEGIN:VCARD", "VERSION:3.0", "N:Beta;Bert;;;", "END:VCARD",
                 "BEGIN:VCARD", "VERSION:3.0", "N:Gamma;Gina;;;", "END:VCARD"), new UTF8Encoding(false));
 
             Assert.Equal(new[] { "Alpha", "Beta", "Gamma" }, BusinessCard.ReadCards(fileName).Select(c => c.Nachname));
             Assert.Equal("Alpha", new BusinessCard(fileName).Nachname);
+            Assert.Equal("Hallo Welt", BusinessCard.ReadCards(fileName).First().Note);
         }
 
         [Fact]
