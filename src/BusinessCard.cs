@@ -67,9 +67,9 @@ namespace com.mivenia.vCards
             }
             else
             {
-                // GetLastCard keeps every line up to and including the first END:VCARD line, so
+                // GetFirstCard keeps every line up to and including the first END:VCARD line, so
                 // with several cards only the first card reaches the reader.
-                vRead.ReadInto(vCard, GetLastCard(fileName, encoding));
+                vRead.ReadInto(vCard, GetFirstCard(fileName, encoding));
             }
 
         }
@@ -228,7 +228,7 @@ namespace com.mivenia.vCards
         }
 
         /// <since>2.0.290</since>
-        private static String GetLastCard(String fileName, Encoding pEncoding)
+        private static String GetFirstCard(String fileName, Encoding pEncoding)
         {
             StringBuilder c = new StringBuilder();
             using (FileStream stream = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
