@@ -118,10 +118,10 @@ namespace com.mivenia.vCards
         /// <since>2.0.290</since>
         private static Encoding GetEncoding(String fileName)
         {
-            // HasBOM reports true for a file with a "VERSION:" line whose bytes are all UTF-8 (a
+            // IsUtf8 reports true for a file with a "VERSION:" line whose bytes are all UTF-8 (a
             // byte order mark decides by itself), and UTF-8 is then used. Other bytes, such as an
             // ANSI umlaut, leave the file to the marks below and to Encoding.Default.
-            if (HasBOM(fileName))
+            if (IsUtf8(fileName))
             {
                 return Encoding.UTF8;
             }
@@ -162,7 +162,7 @@ namespace com.mivenia.vCards
         }
 
         /// <since>2.0.290</since>
-        private static bool HasBOM(String fileName)
+        private static bool IsUtf8(String fileName)
         {
             // FileShare.ReadWrite lets the probe open a file that another process still holds open
             // for writing.
