@@ -421,10 +421,9 @@ namespace com.mivenia.vCards
             {
                 // For example, job title "Lead", role "IT" and organisation "Org" give "Lead(IT)
                 // bei Org ", including the trailing space. The German "bei" is fixed text.
-                String c = !String.IsNullOrEmpty(vCard.Role) ? '(' + vCard.Role + ')' : String.Empty;
-                String jobTitle = vCard.JobTitle;
-                String n = !String.IsNullOrEmpty(vCard.Organization) ? " bei " + vCard.Organization + " " : String.Empty;
-                return jobTitle + c + n;
+                String role = !String.IsNullOrEmpty(vCard.Role) ? '(' + vCard.Role + ')' : String.Empty;
+                String organization = !String.IsNullOrEmpty(vCard.Organization) ? " bei " + vCard.Organization + " " : String.Empty;
+                return vCard.JobTitle + role + organization;
             }
         }
 
