@@ -230,7 +230,7 @@ namespace com.mivenia.vCards
         /// <since>2.0.290</since>
         private static String GetFirstCard(String fileName, Encoding pEncoding)
         {
-            StringBuilder c = new StringBuilder();
+            StringBuilder card = new StringBuilder();
             using (FileStream stream = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             {
                 using (StreamReader r = new StreamReader(stream, pEncoding))
@@ -244,16 +244,16 @@ namespace com.mivenia.vCards
                         }
                         // The END:VCARD line itself is appended before the check, so it ends the
                         // returned text, followed by extra blank lines.
-                        c.AppendLine(s);
+                        card.AppendLine(s);
                         if (s.StartsWith(DEFAULT_END_VCARD, StringComparison.OrdinalIgnoreCase))
                         {
-                            c.AppendLine(Environment.NewLine);
+                            card.AppendLine(Environment.NewLine);
                             break;
                         }
                     }
                 }
             }
-            return c.ToString();
+            return card.ToString();
         }
 
 
@@ -276,7 +276,6 @@ namespace com.mivenia.vCards
             // Only a line that itself starts with a space or a tab takes in the following lines
             // that begin with a space or tab, dropping their first character. For example, " a",
             // " b", "\tc" gives " abc". The result is not trimmed.
-            String builder = result;
             while (r.Peek() == ' ' || r.Peek() == '\t')
             {
                 String s = r.ReadLine();
@@ -284,9 +283,9 @@ namespace com.mivenia.vCards
                 {
                     continue;
                 }
-                builder += s.Substring(1);
+                result += s.Substring(1);
             }
-            return builder;
+            return result;
         }
 
         /// <since>2.0.290</since>
@@ -295,7 +294,7 @@ namespace com.mivenia.vCards
             // Each chunk runs up to and including an END:VCARD line. Lines after the last
             // END:VCARD line are never added to the list.
             List<String> vcards = new List<String>();
-            StringBuilder c = new StringBuilder();
+            StringBuilder card = new StringBuilder();
             using (FileStream stream = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             {
                 using (StreamReader r = new StreamReader(stream, pEncoding))
@@ -307,14 +306,14 @@ namespace com.mivenia.vCards
                         {
                             break;
                         }
-                        c.AppendLine(s);
+                        card.AppendLine(s);
                         if (s.StartsWith(DEFAULT_END_VCARD, StringComparison.OrdinalIgnoreCase))
                         {
-                            c.AppendLine(Environment.NewLine);
+                            card.AppendLine(Environment.NewLine);
                             // The chunk is stored before the builder is replaced, so no line
                             // belongs to two chunks.
-                            vcards.Add(c.ToString());
-                            c = new StringBuilder();
+                            vcards.Add(card.ToString());
+                            card = new StringBuilder();
                         }
                     }
                 }
